@@ -35,14 +35,15 @@ namespace Sentry.Serilog
         public void Emit(LogEvent logEvent)
         {
             var message = logEvent.RenderMessage();
+            var (eventLevel, breadcrumbLevel) = ToSentryLevels(logEvent.Level);
             if (logEvent.Level >= _options.MinimumEventLevel)
                 SentrySdk.CaptureEvent(new SentryEvent(logEvent.Exception)
                 {
                     Message = message,
-                    Level = ToSentryLevel(logEvent.Level)
+                    Level = eventLevel
                 });
             if (logEvent.Level >= _options.MinimumBreadcrumbLevel)
-                SentrySdk.AddBreadcrumb(message, level: ToBreadcrumbLevel(logEvent.Level));
+                SentrySdk.AddBreadcrumb(message, level: breadcrumbLevel);
         }
 
         public void Dispose()
@@ -50,27 +51,15 @@ namespace Sentry.Serilog
             _sdk.Dispose();
         }
 
-        private static SentryLevel ToSentryLevel(LogEventLevel level)
+        private static (SentryLevel, BreadcrumbLevel) ToSentryLevels(LogEventLevel level)
         {
             switch (level)
             {
-                case LogEventLevel.Fatal: return SentryLevel.Fatal;
-                case LogEventLevel.Error: return SentryLevel.Error;
-                case LogEventLevel.Warning: return SentryLevel.Warning;
-                case LogEventLevel.Information: return SentryLevel.Info;
-                default: return SentryLevel.Debug;
-            }
-        }
-
-        private static BreadcrumbLevel ToBreadcrumbLevel(LogEventLevel level)
-        {
-            switch (level)
-            {
-                case LogEventLevel.Fatal: return BreadcrumbLevel.Fatal;
-                case LogEventLevel.Error: return BreadcrumbLevel.Error;
-                case LogEventLevel.Warning: return BreadcrumbLevel.Warning;
-                case LogEventLevel.Information: return BreadcrumbLevel.Info;
-                default: return BreadcrumbLevel.Debug;
+                case LogEventLevel.Fatal: return (SentryLevel.Fatal, BreadcrumbLevel.Fatal);
+                case LogEventLevel.Error: return (SentryLevel.Error, BreadcrumbLevel.Error);
+                case LogEventLevel.Warning: return (SentryLevel.Warning, BreadcrumbLevel.Warning);
+                case LogEventLevel.Information: return (SentryLevel.Info, BreadcrumbLevel.Info);
+                default: return (SentryLevel.Debug, BreadcrumbLevel.Debug);
             }
         }
     }

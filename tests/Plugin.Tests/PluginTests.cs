@@ -133,20 +133,20 @@ namespace Plugin.Tests
     public sealed class IikoSinkTests
     {
         [Theory]
-        [InlineData(LogEventLevel.Error, "Boom", "ERROR Value 1,5 | Boom")]
-        [InlineData(LogEventLevel.Error, null, "ERROR Value 1,5")]
-        [InlineData(LogEventLevel.Information, null, "INFO Value 1,5")]
-        [InlineData(LogEventLevel.Verbose, null, "WARN Value 1,5")]
-        [InlineData(LogEventLevel.Debug, null, "WARN Value 1,5")]
-        [InlineData(LogEventLevel.Warning, null, "WARN Value 1,5")]
-        [InlineData(LogEventLevel.Fatal, "Boom", "WARN Value 1,5")]
+        [InlineData(LogEventLevel.Error, "Boom", "ERROR 1,5 | Boom")]
+        [InlineData(LogEventLevel.Error, null, "ERROR 1,5")]
+        [InlineData(LogEventLevel.Information, null, "INFO 1,5")]
+        [InlineData(LogEventLevel.Verbose, null, "WARN 1,5")]
+        [InlineData(LogEventLevel.Debug, null, "WARN 1,5")]
+        [InlineData(LogEventLevel.Warning, null, "WARN 1,5")]
+        [InlineData(LogEventLevel.Fatal, "Boom", "WARN 1,5")]
         public void LevelsMapToTheTerminalLogInTheGivenCulture(LogEventLevel level, string exception, string expected)
         {
             var log = RecordingLog.Host(null);
             var culture = new NumberFormatInfo { NumberDecimalSeparator = "," };
             using (var logger = new LoggerConfiguration().MinimumLevel.Verbose().WriteTo.IikoSink(culture).CreateLogger())
             {
-                logger.Write(level, exception == null ? null : new InvalidOperationException(exception), "Value {Value}", 1.5);
+                logger.Write(level, exception == null ? null : new InvalidOperationException(exception), "{Value}", 1.5);
             }
 
             Assert.Equal(new[] { expected }, log.Lines);
