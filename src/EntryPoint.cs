@@ -11,7 +11,6 @@ using Sentry.Serilog;
 using Serilog;
 using Serilog.Events;
 using PluginContext = Resto.Front.Api.PluginContext;
-using StackTraceMode = Sentry.StackTraceMode;
 
 namespace Plugin
 {
