@@ -115,7 +115,7 @@ namespace Plugin
             {
                 Main.Stop();
             }
-            catch (Exception e) when (e is System.Runtime.InteropServices.InvalidComObjectException)
+            catch (System.Runtime.InteropServices.InvalidComObjectException)
             {
             }
             catch (Exception e)
@@ -130,7 +130,7 @@ namespace Plugin
                 {
                     subscriptions.Pop().Dispose();
                 }
-                catch (Exception e) when (e is System.Runtime.InteropServices.InvalidComObjectException)
+                catch (System.Runtime.InteropServices.InvalidComObjectException)
                 {
                 }
                 catch (Exception e)
